@@ -275,9 +275,8 @@ namespace WelneMex.Baseline
                     }
                 }
 
-                // Recursion is tied to ScanFolders, so with it off only the root folder's files
-                // are read.
-                if (mScanFolders)
+                // Check to see if sub folders should be scanned
+                if (mScanSubFolders)
                 {
                     DirectoryInfo[] mDirectories = mDirectoryInfo.GetDirectories();
                     foreach (DirectoryInfo mDirectory in mDirectories)

@@ -46,6 +46,7 @@ namespace WelneMex.Baseline {
                 this.mStoppedHandler(this, new EventArgs());
         }
         public void Start(System.Data.DataSet cDataset, string Path) {
+            this.mRunning = true;
             this.mRootKey = GetKey(Path);
             this.mDataSet = cDataset;
             this.Do_OnStarted();
@@ -64,7 +65,7 @@ namespace WelneMex.Baseline {
             this.Do_OnStopped();
         }
         /// <summary>
-        /// Only clears the flag and raises OnStopped; Start never reads mRunning.
+        /// Clears the flag and raises OnStopped; the walk started by Start ends at the next key.
         /// </summary>
         public void Stop() {
             this.mRunning = false;
@@ -109,6 +110,7 @@ namespace WelneMex.Baseline {
         }
         private void Do_ScanRegKey(Microsoft.Win32.RegistryKey mKey) {
             try {
+                if (!this.mRunning) { return; }
                 this.Do_OnNotification(mKey.Name, 0, 0);
                 // Every key gets a row of type "Key" with an empty value before its values, so
                 // keys and values share one flat table ordered parent first.

@@ -76,8 +76,7 @@ namespace WelneMex.Baseline {
         }
         public void Save(string Filename)
         {
-
-
+            mData.WriteXml(Filename, XmlWriteMode.WriteSchema);
         }
 
         /// <summary>
