@@ -843,9 +843,9 @@ namespace Baseline.Forms
 		{
 			// data
 			DataTable dtaConfig = mScan.mDataset.Tables["Config_ScanItem"];
-			// get all file system items and delete them
+			// get all file system items and their permissions row and delete them
 			DataView dtv = new DataView(dtaConfig);
-			dtv.RowFilter = "Type = 'FileSystem'";
+			dtv.RowFilter = "Type = 'FileSystem' OR Type = 'Data_FileSystemPermissions'";
 			foreach (DataRowView dtr in dtv)
 			{
 				dtr.Delete();
@@ -868,9 +868,8 @@ namespace Baseline.Forms
 
 			// new row for the data scanmodel
 			DataRow dtrData;
-			// One extra permissions row is added whenever at least one folder is listed. Its Type
-			// is not 'FileSystem', so the delete filter above never removes it, and each save that
-			// has folders adds another.
+			// One permissions row is added whenever at least one folder is listed; the delete
+			// filter above removes the one from the last save.
 			if (lstFileSystem.Items.Count>0)
 			{
 				dtrData = dtaConfig.NewRow();
