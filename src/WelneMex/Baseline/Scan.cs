@@ -114,7 +114,8 @@ namespace WelneMex.Baseline
             }
         }
         /// <summary>
-        /// Stops the scanner that is running; no further item starts.
+        /// Stops the scanner that is running (stopping one that has finished does nothing); no
+        /// further item starts.
         /// </summary>
         public void Stop()
         {
@@ -142,8 +143,7 @@ namespace WelneMex.Baseline
                         mScanner.OnNotification += Do_OnNotification;
                         mScanner.OnError += Do_OnError;
                         mFileSystemScanner = mScanner;
-                        try { mScanner.Start(mDataset, mDisplay); }
-                        finally { mFileSystemScanner = null; }
+                        mScanner.Start(mDataset, mDisplay);
                         break;
                     }
                 case "Registry":
@@ -153,8 +153,7 @@ namespace WelneMex.Baseline
                         mScanner.OnNotification += Do_OnNotification;
                         mScanner.OnError += Do_OnError;
                         mRegistryScanner = mScanner;
-                        try { mScanner.Start(mDataset, mDisplay); }
-                        finally { mRegistryScanner = null; }
+                        mScanner.Start(mDataset, mDisplay);
                         break;
                     }
                 case "WMI":
