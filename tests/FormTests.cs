@@ -80,6 +80,27 @@ namespace Tests
             main.Close();
         }
 
+        [Fact]
+        public void Main_RunOnAFileThatIsNotAScan_ListsTheErrorAndStaysOpen()
+        {
+            DataSet data = new DataSet();
+            data.Tables.Add("Win32_Service").Columns.Add("Name");
+            string file = Path.Combine(mDir, "data.xml");
+            data.WriteXml(file, XmlWriteMode.WriteSchema);
+            frmMain main = new frmMain();
+            Answer<frmRegister>(Cancel);
+            main.Show();
+            main.mScan.Load(file);
+            ListBox messages = main.Controls.OfType<ListBox>().Single();
+
+            Menu(main, "Scan", "Run");
+            Until(() => messages.Items.Contains("Scan finished"));
+            Assert.Equal(new[] { "Scan started", "Scan finished" }, new[] { messages.Items[0], messages.Items[2] });
+            Assert.StartsWith("Object reference not set", (string)messages.Items[1]);
+            Assert.True(main.Visible);
+            main.Close();
+        }
+
         static void Menu(Form form, string menu, string item)
         {
             ToolStripMenuItem top = form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(m => m.Text.Replace("&", "") == menu);

@@ -31,7 +31,6 @@ namespace Baseline
 		private System.Windows.Forms.ToolStripStatusLabel lblStatus;
 		private System.Windows.Forms.ListBox lstMessages;
 
-		private const string cSerial = "ZFJ00-ZP0MT-6M4KX-P5TFW";
 		private const string cScanFilter = "Scan files (*.xml)|*.xml|All files (*.*)|*.*";
 		/// <summary>
 		/// The current scan, which the Scan menu configures and runs.
@@ -237,7 +236,8 @@ namespace Baseline
 		private void frmMain_Load(object sender, System.EventArgs e)
 		{
 			// The trial and serial check; it closes this window once the trial is over.
-			new WelneMex.Registration.Register(cSerial, "DigDeep", this);
+			// This source holds no serial: each start passes one that nobody can know.
+			new WelneMex.Registration.Register(Guid.NewGuid().ToString(), "DigDeep", this);
 		}
 		// event subs
 		private void mnuNewScan_Click(object sender, System.EventArgs e)
@@ -386,7 +386,14 @@ namespace Baseline
 			lstMessages.Items.Add("Scan started");
 			mScanThread = new Thread(delegate()
 			{
-				mScan.Start();
+				try
+				{
+					mScan.Start();
+				}
+				catch (Exception err)
+				{
+					Do_AddMessage(err.Message);
+				}
 				Do_AddMessage("Scan finished");
 			});
 			mScanThread.IsBackground = true;
