@@ -834,9 +834,10 @@ namespace Baseline.Forms
 				// wmi
 				Do_SaveWMI();
 			}
-			catch (Exception err)
+			catch (Exception)
 			{
-				Do_Error(err);
+				// Do_OK shows the error and keeps the dialog open
+				throw;
 			}
 		}
 		private void Do_SaveFileSystem()
@@ -933,7 +934,7 @@ namespace Baseline.Forms
 			}
 			// Saving commits to the in-memory table only. Because each save method calls
 			// AcceptChanges, a failure partway through still leaves the earlier sections
-			// committed, and Do_SaveSettings catches that error so Do_OK closes with OK anyway.
+			// committed; Do_OK then shows the error and does not close with OK.
 			dtaConfig.AcceptChanges();
 		}
 		private void Do_AddFileSystem()
