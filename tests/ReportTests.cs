@@ -67,6 +67,40 @@ namespace Tests
         }
 
         [Fact]
+        public void CreateReport_AgainOnTheSameReport_LeavesOutATableTheBaselineListsNoKeyFor()
+        {
+            Scan baseline = new Scan();
+            baseline.Load(mDir + ".old.xml");
+            baseline.mDataset.Tables["Config_ScanItem"].Select("Type = 'FileSystem'")[0].Delete();
+            baseline.Save(mDir + ".old.xml");
+            File.Delete(mHtml);
+
+            ManualResetEvent finished = new ManualResetEvent(false);
+            mReport.OnFinished += delegate { finished.Set(); };
+            mReport.CreateReport(mDir + ".old.xml", mDir + ".new.xml", mHtml);
+
+            Assert.True(finished.WaitOne(30000));
+            string html = File.ReadAllText(mHtml);
+            Assert.DoesNotContain(mAdded, html);
+            Assert.Contains("Findings: 0<br>", html);
+        }
+
+        [Fact]
+        public void CreateReport_OnAMissingScanFile_EndsWithItsMessage_AndDoesNotFinish()
+        {
+            Report report = new Report();
+            string last = null;
+            bool finished = false;
+            report.OnNotification += delegate(object sender, NotificationEvent e) { last = e.Status; };
+            report.OnFinished += delegate { finished = true; };
+            report.CreateReport(mDir + ".missing.xml", mDir + ".new.xml", mHtml + ".2");
+
+            Assert.True(report.mThread.Join(30000));
+            Assert.Contains(".missing.xml", last);
+            Assert.False(finished);
+        }
+
+        [Fact]
         public void Save_WritesTheComparedDataWithTheirMarks()
         {
             mReport.Save(mDir + ".report.xml");

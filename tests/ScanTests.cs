@@ -105,6 +105,36 @@ namespace Tests
             return scan.mDataset.Tables["Registry"].Rows.Count;
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Scanners_EndNotRunning_RaiseOnStoppedOnce_AndMarkCompleteOnlyWhenNotStopped(bool stop)
+        {
+            Scan scan = new Scan();
+            AddItem(scan, mDir, "FileSystem", "True|True|False");
+            AddItem(scan, KeyName, "Registry", "True");
+            FileSystemScanner files = new FileSystemScanner();
+            RegistryScanner keys = new RegistryScanner();
+            int stopped = 0;
+            files.OnStopped += delegate { stopped++; };
+            keys.OnStopped += delegate { stopped++; };
+            if (stop)
+            {
+                files.OnNotification += delegate { if (files.Running) { files.Stop(); } };
+                keys.OnNotification += delegate { if (keys.Running) { keys.Stop(); } };
+            }
+            files.Start(scan.mDataset, mDir);
+            keys.Start(scan.mDataset, KeyName);
+
+            Assert.False(files.Running);
+            Assert.False(keys.Running);
+            Assert.Equal(2, stopped);
+            foreach (DataRow item in scan.mDataset.Tables["Config_ScanItem"].Select("Enabled = true"))
+            {
+                Assert.Equal(!stop, item["Complete"]);
+            }
+        }
+
         [Fact]
         public void Stop_StartsNoFurtherItem()
         {

@@ -410,7 +410,7 @@ namespace Baseline
 				string mReportFile = Do_AskFile(new SaveFileDialog(), "Save Report", "HTML files (*.html)|*.html");
 				if (mReportFile == null) { return; }
 
-				// A report compares once, so each compare gets a new one.
+				// Each compare gets a new report.
 				mReport = new WelneMex.Baseline.Report();
 				mReport.OnNotification += delegate(object sender, NotificationEvent e) { Do_ShowStatus(e.Status); };
 				mReport.OnFinished += delegate { Do_AddMessage("Report written: " + mReportFile); };

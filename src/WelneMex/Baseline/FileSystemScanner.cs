@@ -139,8 +139,9 @@ namespace WelneMex.Baseline
 
             // Update Configuration and save
             Do_SetConfigField(ScanPath, "ScanStop", DateTime.Now);
-            // These fields are written even after Stop, so a stopped scan is still marked Complete
-            // with status OK.
+            // A scan cut short by Stop stays marked incomplete, and Stop has raised OnStopped.
+            if (!mRunning) { return; }
+            mRunning = false;
             Do_SetConfigField(ScanPath, "Complete", true);
             Do_SetConfigField(ScanPath, "Status", "OK");
 

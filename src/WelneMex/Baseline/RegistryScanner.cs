@@ -58,10 +58,16 @@ namespace WelneMex.Baseline {
             this.Do_ScanRegKey(RootKey);
             this.mDataSet.AcceptChanges();
             this.Do_SetConfigField(Path, "ScanStop", DateTime.Now);
-            // Complete and Status are set after the walk even when keys failed, because
-            // Do_ScanRegKey reports errors through OnError instead of throwing.
-            this.Do_SetConfigField(Path, "Complete", true);
-            this.Do_SetConfigField(Path, "Status", "OK");
+            // A scan cut short by Stop stays marked incomplete, and Stop has raised OnStopped.
+            if (!this.mRunning) { return; }
+            this.mRunning = false;
+            // Complete and Status are set after the walk even when keys below the root failed,
+            // because Do_ScanRegKey reports errors through OnError instead of throwing. A root
+            // key that was not found was reported the same way and leaves the scan incomplete.
+            if (this.mRootKey != null) {
+                this.Do_SetConfigField(Path, "Complete", true);
+                this.Do_SetConfigField(Path, "Status", "OK");
+            }
             this.Do_OnStopped();
         }
         /// <summary>
@@ -125,11 +131,16 @@ namespace WelneMex.Baseline {
                     this.ListRegObject(mKey, item, mType, mValue);
                 }
                 if (mScanSubKeys) {
-                    // Each subkey is opened read-only and scanned recursively, so depth equals
-                    // registry nesting. A subkey that cannot be opened gives null, whose Name
-                    // access throws and is caught below, which ends the remaining siblings of that
-                    // key.
-                    foreach (string item in mKey.GetSubKeyNames()) { this.Do_ScanRegKey(mKey.OpenSubKey(item, false)); }
+                    // Each subkey is opened read-only, scanned recursively and closed, so depth
+                    // equals registry nesting. A subkey that vanished gives null, whose Name access
+                    // throws in its own call; one that cannot be opened is reported here, and its
+                    // siblings are still scanned.
+                    foreach (string item in mKey.GetSubKeyNames()) {
+                        try {
+                            using (RegistryKey mSubKey = mKey.OpenSubKey(item, false)) { this.Do_ScanRegKey(mSubKey); }
+                        }
+                        catch (Exception exc) { this.Do_OnError(exc); }
+                    }
                 }
             }
             catch (Exception exc) { this.Do_OnError(exc); }

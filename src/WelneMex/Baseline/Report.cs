@@ -85,34 +85,45 @@ namespace WelneMex.Baseline {
         /// </summary>
         private void Do_CreateReport()
         {
+            try
+            {
+                // Removes the tables and findings of any earlier run, so the import can add
+                // tables with the same names again.
+                mData.Tables.Clear();
+                mFindings = 0;
 
+                Do_OnNotification(this, new NotificationEvent("Importing data...", 0, 0));
 
+                // The baseline must be imported. Do_GetIDColumn reads its key columns from
+                // OLD_Config_ScanItem, and a baseline without that table gives no key to match rows
+                // on.
+                Do_ImportTables("OLD_", mOldScan);
+                Do_ImportTables("NEW_", mNewScan);
 
-            // Empties the tables from any earlier run. Clear keeps the tables themselves in the
-            // DataSet, so they are still there when the import adds tables with the same names.
-            mData.Clear();
-
-            Do_OnNotification(this, new NotificationEvent("Importing data...", 0, 0));
-
-            // The baseline must be imported. Do_GetIDColumn reads its key columns from
-            // OLD_Config_ScanItem, and a baseline without that table gives no key to match rows
-            // on.
-            Do_ImportTables("OLD_", mOldScan);
-            Do_ImportTables("NEW_", mNewScan);
-
-            mData.AcceptChanges();
-
-
-
-
-            Do_CompairAllTables();
-
-            Do_GenerateReport(mReportFile);
+                mData.AcceptChanges();
 
 
 
 
-            Do_OnFinished(this);
+                Do_CompairAllTables();
+
+                Do_GenerateReport(mReportFile);
+
+
+
+
+                Do_OnFinished(this);
+            }
+            catch (ThreadAbortException)
+            {
+                // CancelReport ends the work without a message.
+            }
+            catch (Exception mException)
+            {
+                // A scan file that is missing or is not a scan ends the work here: its message is
+                // the last notification, and OnFinished is not raised.
+                Do_OnNotification(this, new NotificationEvent(mException.Message, 0, 0));
+            }
         }
         private void Do_ImportTables(string Prefix, string Filename)
         {
@@ -216,7 +227,12 @@ namespace WelneMex.Baseline {
 
 
 
-                        Do_CompairTables(mTable, mNewTable);
+                        // A table that the baseline lists no key column for has no rows to
+                        // match, so it is not compared and none of its rows are reported.
+                        if (Do_GetIDColumn(mTable.TableName.Replace("OLD_", string.Empty)) != string.Empty)
+                        {
+                            Do_CompairTables(mTable, mNewTable);
+                        }
                        
                     }
                 }
@@ -366,8 +382,9 @@ namespace WelneMex.Baseline {
             File.WriteAllText(Filename, sReport.ToString());
         }
         /// <summary>
-        /// Walks the same OLD_ tables as the comparison step and skips the same tables, so only
-        /// tables that were compared get reported.
+        /// Walks the same OLD_ tables as the comparison step and skips the same tables. A table
+        /// without a key column was not compared and has no marked rows, so only tables that were
+        /// compared get reported.
         /// </summary>
         private void Do_MakeReport(StringBuilder sb)
         {
