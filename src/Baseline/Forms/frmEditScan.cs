@@ -993,7 +993,7 @@ namespace Baseline.Forms
 				}
 				else
 				{
-					File.ScanSubFolders = false;;
+					File.ScanSubFolders = false;
 				}
 				if(lvi.SubItems[3].Text.Equals(bool.TrueString))
 				{

@@ -6,8 +6,6 @@ using System.Text;
 using System.IO;
 using System.Net;
 
-using WelneMex.Baseline;
-
 namespace WelneMex.Baseline {
     /// <summary>
     /// Loads two saved scans into one DataSet, marks the rows that differ and writes an HTML
@@ -551,9 +549,6 @@ namespace WelneMex.Baseline {
             sb.AppendLine("<table border=\"1\" width=\"100%\" cellpadding=\"3\" cellspacing=\"0\" bgcolor=\"#FFFFFF\" bordercolor=\"#C0C0C0\" bordercolorlight=\"#C0C0C0\" bordercolordark=\"#C0C0C0\">");
             foreach (DataColumn mColumn in dvNew.Row.Table.Columns)
             {
-                string mValue = dvNew[mColumn.ColumnName].ToString();
-
-
                 sb.AppendLine("<tr>");
                 sb.AppendLine("<td>");
                 sb.AppendLine(WebUtility.HtmlEncode(mColumn.ColumnName));
@@ -594,9 +589,6 @@ namespace WelneMex.Baseline {
             sb.AppendLine("<table border=\"1\" width=\"100%\" cellpadding=\"3\" cellspacing=\"0\" bgcolor=\"#FFFFFF\" bordercolor=\"#C0C0C0\" bordercolorlight=\"#C0C0C0\" bordercolordark=\"#C0C0C0\">");
             foreach (DataColumn mColumn in dvOld.Row.Table.Columns)
             {
-                string mValue = dvOld[mColumn.ColumnName].ToString();
-
-                
                 sb.AppendLine("<tr>");
                 sb.AppendLine("<td>");
                 sb.AppendLine(WebUtility.HtmlEncode(mColumn.ColumnName));
