@@ -259,13 +259,13 @@ namespace WelneMex.Baseline {
                 string mID = Do_GetIDColumn(mNew.TableName.Replace("NEW_", ""));
 
                 // Get the row of where the ID matches from the OLD table..
-                DataView mOldValue = new DataView(mOld);
+                DataView mOldData = new DataView(mOld);
                 // Single quotes are doubled to escape them inside the filter literal. For example,
                 // O'Brien becomes 'O''Brien'. The key column name itself is not quoted.
-                mOldValue.RowFilter = mID + " = '" + mRow[mID].ToString().Replace("'", "''") + "'";
+                mOldData.RowFilter = mID + " = '" + mRow[mID].ToString().Replace("'", "''") + "'";
 
                 // Verify that the ID was found.
-                if (mOldValue.Count == 0)
+                if (mOldData.Count == 0)
                 {
                     // Only the NEW row is marked. An added row has nothing to mark in the old
                     // table.
@@ -286,11 +286,11 @@ namespace WelneMex.Baseline {
                 string mID = Do_GetIDColumn(mOld.TableName.Replace("OLD_", ""));
 
                 // Get the row of where the ID matches from the NEW table..
-                DataView mNewValue = new DataView(mNew);
-                mNewValue.RowFilter = mID + " = '" + mRow[mID].ToString().Replace("'", "''") + "'";
+                DataView mNewData = new DataView(mNew);
+                mNewData.RowFilter = mID + " = '" + mRow[mID].ToString().Replace("'", "''") + "'";
 
                 // Verify that the ID was found.
-                if (mNewValue.Count == 0)
+                if (mNewData.Count == 0)
                 {
                     // Only the OLD row is marked. A removed row does not exist in the new table.
                     mRow.BeginEdit();
@@ -310,13 +310,13 @@ namespace WelneMex.Baseline {
                 string mID = Do_GetIDColumn(mOld.TableName.Replace("OLD_", ""));
 
                 // Get the row of where the ID matches from the NEW table..
-                DataView mNewValue = new DataView(mNew);
+                DataView mNewData = new DataView(mNew);
                 // Only the first match is compared. If the key is duplicated in the new table, any
                 // further matching rows are ignored.
-                mNewValue.RowFilter = mID + " = '" + mRow[mID].ToString().Replace("'", "''") + "'";
+                mNewData.RowFilter = mID + " = '" + mRow[mID].ToString().Replace("'", "''") + "'";
 
                 // Verify that the ID was found.
-                if (mNewValue.Count > 0)
+                if (mNewData.Count > 0)
                 {
                     // Check all the columns
                     foreach (DataColumn mColumn in mOld.Columns)
@@ -324,10 +324,10 @@ namespace WelneMex.Baseline {
                         // Values are compared as ordinal strings, so a difference in letter case
                         // or white space counts as a change.
                         string mOldValue = mRow[mColumn.ColumnName].ToString();
-                        string mNewValue2 = mNewValue[0][mColumn.ColumnName].ToString();
+                        string mNewValue = mNewData[0][mColumn.ColumnName].ToString();
 
                         // Verify that the values are the same.
-                        if (!mOldValue.Equals(mNewValue2))
+                        if (!mOldValue.Equals(mNewValue))
                         {
                             // Both sides are marked, so the report can find the changed pair from
                             // either table.
@@ -335,9 +335,9 @@ namespace WelneMex.Baseline {
                             mRow["Report_Change"] = ChangeType.Changed.ToString();
                             mRow.EndEdit();
 
-                            mNewValue[0].BeginEdit();
-                            mNewValue[0]["Report_Change"] = ChangeType.Changed.ToString();
-                            mNewValue[0].EndEdit();
+                            mNewData[0].BeginEdit();
+                            mNewData[0]["Report_Change"] = ChangeType.Changed.ToString();
+                            mNewData[0].EndEdit();
                         }
                     }
                 }
