@@ -821,24 +821,19 @@ namespace Baseline.Forms
 				Do_Error(err);
 			}
 		}
+		/// <summary>
+		/// An error is left to Do_OK, which shows it and keeps the dialog open.
+		/// </summary>
 		private void Do_SaveSettings()
 		{
-			try
-			{
-				// file system
-				Do_SaveFileSystem();
+			// file system
+			Do_SaveFileSystem();
 
-				// registry
-				Do_SaveRegistry();
+			// registry
+			Do_SaveRegistry();
 
-				// wmi
-				Do_SaveWMI();
-			}
-			catch (Exception)
-			{
-				// Do_OK shows the error and keeps the dialog open
-				throw;
-			}
+			// wmi
+			Do_SaveWMI();
 		}
 		private void Do_SaveFileSystem()
 		{
